@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace ChartboostSDK {
+/// <summary>
+/// Level categories numbered from 1; zero is not a member.
+/// </summary>
+public enum CBLevelType
+{
+    HIGHEST_LEVEL_REACHED = 1,
+
+    CURRENT_AREA = 2,
+	
+    CHARACTER_LEVEL = 3,
+
+    OTHER_SEQUENTIAL = 4,
+
+    OTHER_NONSEQUENTIAL = 5
+}
+}
