@@ -329,9 +329,9 @@ public class gameController : MonoBehaviour {
 			}
 
 			if (Input.GetKeyDown(KeyCode.DownArrow)) {
-				StartCoroutine(rotate(-1));
 				brakeStartSpeed = maxSpeed - currSpeed;
 			} else if (Input.GetKeyDown(KeyCode.UpArrow)) {
+				StartCoroutine(rotate(-1));
 				brakeStartSpeed = currSpeed;
 			}
 		}
