@@ -59,6 +59,7 @@ public class ShareScreenshot : MonoBehaviour {
 		transform.position = ssPlace.position;
 		transform.rotation = ssPlace.rotation;
 		StartCoroutine (TakeScreenShot ());
+		StartCoroutine (showBtn ());
 
 		target.transform.parent.localPosition = startingPos;
 		target.transform.localPosition = Vector3.zero;
