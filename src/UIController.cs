@@ -161,6 +161,7 @@ public class UIController : MonoBehaviour
 		spos = Vector2.one;
 
 		PlayerPrefs.SetInt ("redcar", 1);
+		totalCoins = ObscuredPrefs.GetInt ("totalCoins");
 		carScales = new Vector3[12];
 		carPositions = new Vector3[12];
 		gc = GameObject.Find ("GameController").GetComponent<gameController> ();
