@@ -135,8 +135,11 @@ public static class Scenes
 		if (index == 5 || index == 8 || index == 9 || index == 11) Add<AudioSource> (Obj ("gasSound", p));
 		if (index == 8) {
 			gc.policeLights = new[] { "police_light_red", "police_light_blue" }.Select (n => {
-				var light = Add<PoliceCarLight> (Shown (n, car));
+				var lamp = Shown (n, car);
+				lamp.renderer.enabled = false;
+				var light = Add<PoliceCarLight> (lamp);
 				light.interval = 0.5f;
+				light.playOnStart = false;
 				light.delay = n.EndsWith ("red") ? 0f : 0.25f;
 				return light;
 			}).ToArray ();

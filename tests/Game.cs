@@ -29,6 +29,7 @@ public static class Game
 		foreach (var f in firstStatics) f.Key.SetValue (null, f.Value);
 		Engine.Reset ();
 		PlayerPrefs.DeleteAll ();
+		UnityEngine.Random.seed = 1;
 		prefs?.Invoke ();
 		return Capture (() => {
 			Host.Start (1280, 720);
@@ -43,7 +44,7 @@ public static class Game
 		return Capture (() => { foreach (string c in commands) Host.Execute (c); });
 	}
 
-	static string Capture (Action action)
+	public static string Capture (Action action)
 	{
 		TextWriter before = Console.Out;
 		var output = new StringWriter ();
@@ -55,6 +56,27 @@ public static class Game
 		}
 		Assert.DoesNotContain ("[exception]", output.ToString ());
 		return output.ToString ();
+	}
+
+	// Drives with the gas held until the car crashes; returns what was printed.
+	public static string DriveUntilCrash ()
+	{
+		string output = Do ("key UpArrow");
+		for (int i = 0; i < 600 && !gameController.dead; i++) output += Do ("wait 0.1");
+		Assert.True (gameController.dead, "no crash in 60 s of driving");
+		return output + Do ("keyup UpArrow");
+	}
+
+	// A run from the menu to the dead screen, with the coins counted in.
+	public static string PlayToDeadScreen ()
+	{
+		string output = Do ("click UIController restartGame", "wait 0.6") + DriveUntilCrash ();
+		return output + Do ("wait 4");
+	}
+
+	public static object Field (object o, string name)
+	{
+		return o.GetType ().GetField (name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue (o);
 	}
 
 	public static T Get<T> (string objectName) { return Engine.Objects.First (o => o.name == objectName).GetComponent<T> (); }
