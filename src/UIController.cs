@@ -949,9 +949,8 @@ public class UIController : MonoBehaviour
 	}
 	
 	public void triggerVolume () {
-		// This toggle flips the sign (1 becomes -1), while the settings panel toggles write 0 or
-		// 1. Only the value 1 counts as on in either path.
-		settings.setVolume (settings.volume * -1);
+		// Switches between 0 and 1, the values that the settings panel writes.
+		settings.setVolume (1 - settings.volume);
 		if (settings.volume == 1) {
 			volumeOn [0].enabled = true;
 			volumeOn [1].enabled = true;
@@ -972,7 +971,7 @@ public class UIController : MonoBehaviour
 	}
 
 	public void triggerVibration () {
-		settings.setVibration (settings.vibration * -1);
+		settings.setVibration (1 - settings.vibration);
 		if (settings.vibration == 1) {
 			vibrationOn [0].enabled = true;
 			vibrationOn [1].enabled = true;
