@@ -534,24 +534,24 @@ public class UIController : MonoBehaviour
 	/// <summary>
 	/// Starts at 1 because the starter car is never re-skinned. Index 11 is a group of figures, so
 	/// its material is applied to each object in men instead of the slot object. Owned entries get
-	/// lockedMaterial and unowned ones get unlockedMaterial, as the code is written.
+	/// unlockedMaterial and unowned ones get lockedMaterial.
 	/// </summary>
 	private void restoreShopCars () {
 		for (int i = 1; i < shopCarObjects.Length; i++) {
 			if (PlayerPrefs.HasKey (shopCarObjects [i].name)) {
 				if (i != 11) {
-					shopCarObjects [i].renderer.material = lockedMaterial;
+					shopCarObjects [i].renderer.material = unlockedMaterial;
 				} else {
 					for (int j = 0; j < men.Length; j++) {
-						men[j].renderer.material = lockedMaterial;
+						men[j].renderer.material = unlockedMaterial;
 					}
 				}
 			}else if (i == 11) {
 				for (int j = 0; j < men.Length; j++) {
-					men[j].renderer.material = unlockedMaterial;
+					men[j].renderer.material = lockedMaterial;
 				}			
 			}else {
-				shopCarObjects [i].renderer.material = unlockedMaterial;
+				shopCarObjects [i].renderer.material = lockedMaterial;
 			}
 		}
 	}
