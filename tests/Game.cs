@@ -11,28 +11,32 @@ using Xunit;
 // Drives the game as the example host builds and runs it.
 public static class Game
 {
-	// The statics of the game and the stand-ins as a new process has them.
+	// The statics of the game and the stand-ins as a new process has them; collections start empty.
 	static readonly Dictionary<FieldInfo, object> firstStatics;
+	static readonly List<object> collections;
 
 	static Game ()
 	{
 		Environment.SetEnvironmentVariable ("GAME_DATA_PATH", Path.Combine (Path.GetTempPath (), "game-tests-" + Environment.ProcessId));
-		firstStatics = new[] { typeof (gameController).Assembly, typeof (Engine).Assembly }
+		var statics = new[] { typeof (gameController).Assembly, typeof (Engine).Assembly }
 			.SelectMany (a => a.GetTypes ()).Where (t => !t.IsGenericTypeDefinition)
 			.SelectMany (t => t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-			.Where (f => !f.IsInitOnly && !f.IsLiteral).ToDictionary (f => f, f => f.GetValue (null));
+			.Where (f => !f.IsLiteral).ToList ();
+		firstStatics = statics.Where (f => !f.IsInitOnly).ToDictionary (f => f, f => f.GetValue (null));
+		collections = statics.Select (f => f.GetValue (null)).Where (v => v?.GetType ().Namespace == "System.Collections.Generic").ToList ();
 	}
 
 	// A new start with the given stored preferences: the splash is skipped and "game" is loaded.
-	public static string Start (Action prefs = null, string level = "game")
+	public static string Start (Action prefs = null, string level = "game", int width = 1280, int height = 720)
 	{
 		foreach (var f in firstStatics) f.Key.SetValue (null, f.Value);
+		foreach (var c in collections) c.GetType ().GetMethod ("Clear", Type.EmptyTypes).Invoke (c, null);
 		Engine.Reset ();
 		PlayerPrefs.DeleteAll ();
 		UnityEngine.Random.seed = 1;
 		prefs?.Invoke ();
 		return Capture (() => {
-			Host.Start (1280, 720);
+			Host.Start (width, height);
 			if (level == "game") Engine.LoadScene ("game");
 			Engine.Frame ();
 		});
