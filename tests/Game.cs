@@ -15,9 +15,17 @@ public static class Game
 	static readonly Dictionary<FieldInfo, object> firstStatics;
 	static readonly List<object> collections;
 
+	// The settings requests go to this port on this machine, where a test may start the server.
+	public static readonly int ProxyPort;
+
 	static Game ()
 	{
 		Environment.SetEnvironmentVariable ("GAME_DATA_PATH", Path.Combine (Path.GetTempPath (), "game-tests-" + Environment.ProcessId));
+		var free = new System.Net.Sockets.TcpListener (System.Net.IPAddress.Loopback, 0);
+		free.Start ();
+		ProxyPort = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop ();
+		Environment.SetEnvironmentVariable ("HTTP_PROXY", "http://127.0.0.1:" + ProxyPort);
 		var statics = new[] { typeof (gameController).Assembly, typeof (Engine).Assembly }
 			.SelectMany (a => a.GetTypes ()).Where (t => !t.IsGenericTypeDefinition)
 			.SelectMany (t => t.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
