@@ -23,12 +23,9 @@ namespace UnityEngine
 		static double time, fixedTime;
 		static string pendingLevel;
 
-		public static int frameCount { get; private set; }
+		static int frameCount;
 		public static IEnumerable<GameObject> Objects { get { return objects.ToArray (); } }
 		public static string loadedLevel { get; private set; }
-
-		// Exceptions thrown by scripts are logged and counted, as the engine logs and goes on.
-		public static int errors { get; private set; }
 
 		// Called at the end of every frame (the ad stand-in closes its ads here).
 		public static event Action frameEnded;
@@ -147,9 +144,9 @@ namespace UnityEngine
 			}
 		}
 
+		// Exceptions thrown by scripts are logged, and the engine goes on.
 		static void LogException (Exception e)
 		{
-			errors++;
 			Console.WriteLine ("[exception] " + e);
 		}
 

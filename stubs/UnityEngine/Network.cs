@@ -23,7 +23,7 @@ namespace UnityEngine
 		readonly Task request;
 		byte[] bytes = new byte[0];
 
-		public string url { get; }
+		readonly string url;
 		public string error { get; private set; }
 
 		public WWW (string url) : this (url, null) { }
@@ -48,7 +48,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return request.IsCompleted; } }
 		internal void WaitUntilDone () { request.Wait (); }
 		public string text { get { return Encoding.UTF8.GetString (bytes); } }
 

@@ -59,8 +59,6 @@ namespace UnityEngine
 
 		public Transform transform { get; }
 
-		public GameObject () : this ("New Game Object") { }
-
 		public GameObject (string name)
 		{
 			this.name = name;
@@ -220,8 +218,6 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { return ReferenceEquals (parentField, null) ? this : parentField.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild (int index) { return children[index]; }
 
 		public Vector3 lossyScale
 		{
