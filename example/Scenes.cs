@@ -83,7 +83,7 @@ public static class Scenes
 		Add<settings> (Obj ("settings"));
 		Add<WebSettings> (Obj ("WebSettings"));
 		Shown ("green_light");
-		Add<Renderer> (Obj ("ScreenShotPlace"));
+		Obj ("ScreenShotPlace");
 
 		var world = Obj ("world");
 		gc.enemyRoad = Obj ("enemy_road", world);

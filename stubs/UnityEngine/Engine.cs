@@ -303,15 +303,15 @@ namespace UnityEngine
 					if (a.gameObject == b.gameObject) continue;
 					if (Vector3.Distance (a.transform.position, b.transform.position) < a.radius + b.radius) now.Add ((a, b));
 				}
-			foreach (var pair in now.Where (p => !contacts.Contains (p)).ToArray ()) Touch (pair, "OnTriggerEnter");
+			foreach (var pair in now.Where (p => !contacts.Contains (p)).ToArray ()) Contact (pair, "OnTriggerEnter");
 			foreach (var pair in contacts.Where (p => !now.Contains (p)).ToArray ()) {
-				if (live.Contains (pair.Item1) && live.Contains (pair.Item2)) Touch (pair, "OnTriggerExit");
+				if (live.Contains (pair.Item1) && live.Contains (pair.Item2)) Contact (pair, "OnTriggerExit");
 			}
 			contacts.Clear ();
 			contacts.UnionWith (now);
 		}
 
-		static void Touch ((Collider, Collider) pair, string message)
+		static void Contact ((Collider, Collider) pair, string message)
 		{
 			foreach (var mb in pair.Item1.gameObject.components.OfType<MonoBehaviour> ().ToArray ())
 				if (mb.enabled && mb.started && pair.Item1.gameObject.activeInHierarchy) Call (mb, message, pair.Item2);
