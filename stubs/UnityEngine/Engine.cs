@@ -52,7 +52,6 @@ namespace UnityEngine
 		// Clears every object, routine, timer and contact: a fresh start for a new game run.
 		public static void Reset ()
 		{
-			foreach (var o in objects.ToArray ()) o.keep = false;
 			foreach (var o in objects.ToArray ()) if (!o.destroyed && ReferenceEquals (o.transform.parent, null)) DestroyObject (o);
 			objects.Clear (); routines.Clear (); timers.Clear (); contacts.Clear ();
 			pendingLevel = null;
