@@ -163,6 +163,9 @@ public static class Scenes
 	static void BuildUi (gameController gc)
 	{
 		var root = Obj ("UI Root");
+		// NGUI's UI camera, through which the widgets are seen.
+		var uiCamera = Add<Camera> (Obj ("UI Camera", root));
+		uiCamera.orthographicSize = 1f;
 		var ui = Add<UIController> (Obj ("UIController"));
 
 		// bars, score and play screens
@@ -286,10 +289,12 @@ public static class Scenes
 		var shopCamera = Obj ("ShopCamera");
 		Add<Camera> (shopCamera);
 		var viewport = Add<UIViewport> (shopCamera);
+		viewport.sourceCamera = uiCamera;
+		// The corners stand in the panel's own frame, where they are once the panel slides in.
 		viewport.topLeft = Obj ("shop_view_top_left", ui.shopPanel).transform;
-		viewport.topLeft.position = new Vector3 (-8f / 9f, 0.5f, 0);
+		viewport.topLeft.localPosition = new Vector3 (-8f / 9f, 0.5f, 0);
 		viewport.bottomRight = Obj ("shop_view_bottom_right", ui.shopPanel).transform;
-		viewport.bottomRight.position = new Vector3 (8f / 9f, -0.5f, 0);
+		viewport.bottomRight.localPosition = new Vector3 (8f / 9f, -0.5f, 0);
 
 		// settings panel
 		ui.settingsPanel = Obj ("settings_panel", root, false);

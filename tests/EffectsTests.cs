@@ -37,12 +37,17 @@ public class EffectsTests
 	}
 
 	[Fact]
-	public void TheShopCameraFitsItsPanel ()
+	public void TheShopCameraFitsItsOpenPanel ()
 	{
 		Game.Start ();
+		Game.Do ("click UIController openShop", "wait 1");
 		var shopCamera = Game.Get<Camera> ("ShopCamera");
-		Game.Do ("wait 0.1");
 		Assert.Equal (new Rect (0.25f, 0.25f, 0.5f, 0.5f).ToString (), shopCamera.rect.ToString ());
 		Assert.Equal (0.5f, shopCamera.orthographicSize, 3);
+
+		Game.Start (width: 1024, height: 768);
+		Game.Do ("click UIController openShop", "wait 1");
+		Rect r = Game.Get<Camera> ("ShopCamera").rect;
+		Assert.True (r.x >= 0 && r.y >= 0 && r.width > 0 && r.height > 0 && r.x + r.width <= 1 && r.y + r.height <= 1, r.ToString ());
 	}
 }
