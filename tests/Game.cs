@@ -91,7 +91,7 @@ public static class Game
 		return o.GetType ().GetField (name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue (o);
 	}
 
-	public static T Get<T> (string objectName) { return Engine.Objects.First (o => o.name == objectName).GetComponent<T> (); }
+	public static T Get<T> (string objectName) { return Obj (objectName).GetComponent<T> (); }
 	public static GameObject Obj (string objectName) { return Engine.Objects.First (o => o.name == objectName); }
 	public static string Text (string labelName) { return Get<UILabel> (labelName).text; }
 }

@@ -30,19 +30,14 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	{
 		const byte keyMask = 0x2F;
 
-		static string Obscure (string text)
+		static byte[] Mask (byte[] bytes)
 		{
-			byte[] bytes = Encoding.UTF8.GetBytes (text);
 			for (int i = 0; i < bytes.Length; i++) bytes[i] ^= keyMask;
-			return Convert.ToBase64String (bytes);
+			return bytes;
 		}
 
-		static string Reveal (string text)
-		{
-			byte[] bytes = Convert.FromBase64String (text);
-			for (int i = 0; i < bytes.Length; i++) bytes[i] ^= keyMask;
-			return Encoding.UTF8.GetString (bytes);
-		}
+		static string Obscure (string text) { return Convert.ToBase64String (Mask (Encoding.UTF8.GetBytes (text))); }
+		static string Reveal (string text) { return Encoding.UTF8.GetString (Mask (Convert.FromBase64String (text))); }
 
 		public static bool HasKey (string key) { return PlayerPrefs.HasKey (Obscure (key)); }
 		public static void SetInt (string key, int value) { PlayerPrefs.SetString (Obscure (key), Obscure (value.ToString ())); }
