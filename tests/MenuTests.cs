@@ -42,6 +42,7 @@ public class MenuTests
 		string score = gameController.getScore ().ToString ();
 		string output = Game.Do ("click ShareCamera Share");
 		Assert.Contains ("[android] startActivity \"Share your score with friends! :)\": ACTION_SEND type=image/jpeg text=I did " + score + " on Loop Drive. My high score is " + score + "!", output);
+		Assert.Contains (" stream=file://" + Application.persistentDataPath + "/ss.jpg", output);
 		Assert.True (System.IO.File.Exists (Application.persistentDataPath + "/ss.jpg"));
 		CultureInfo.CurrentUICulture = new CultureInfo ("tr-TR");
 		try {

@@ -80,7 +80,8 @@ namespace UnityEngine
 				var chooser = (AndroidJavaObject)args[0];
 				var intent = (AndroidJavaObject)chooser.values["intent"];
 				Console.WriteLine ("[android] startActivity \"" + chooser.values["title"] + "\": " + intent.values["setAction"]
-					+ " type=" + intent.values["setType"] + " text=" + intent.values["EXTRA_TEXT"]);
+					+ " type=" + intent.values["setType"] + " text=" + intent.values["EXTRA_TEXT"]
+					+ " stream=" + ((AndroidJavaObject)intent.values["EXTRA_STREAM"]).values["value"]);
 			} else values[methodName] = args[0];
 		}
 
