@@ -387,12 +387,16 @@ public class gameController : MonoBehaviour {
 		Transform tempClip = PlayerObject.transform.Find("brakeSound");
 		if (tempClip != null) {
 			brakeSound = tempClip.GetComponent<AudioSource>();
-		} 
+		} else {
+			brakeSound = null;
+		}
 
 		tempClip = PlayerObject.transform.Find("gasSound");
 		if (tempClip != null) {
 			gasSound = tempClip.GetComponent<AudioSource>();
-		} 
+		} else {
+			gasSound = null;
+		}
 
 		if (PlayerObject.transform.Find("carParent/car/llama") != null) {
 			ator = PlayerObject.transform.Find("carParent/car/llama").GetComponent<Animator>();
