@@ -29,7 +29,7 @@ public class ratingBonusEnable : MonoBehaviour {
 
 	public static ratingBonusEnable Instance(){
 		if (ins == null) {
-			ins = new ratingBonusEnable();
+			ins = (ratingBonusEnable)FindObjectOfType(typeof(ratingBonusEnable));
 		}
 		return ins;
 	}

@@ -28,7 +28,7 @@ public class shareBonusEnable : MonoBehaviour {
 	
 	public static shareBonusEnable Instance(){
 		if (ins == null) {
-			ins = new shareBonusEnable();
+			ins = (shareBonusEnable)FindObjectOfType(typeof(shareBonusEnable));
 		}
 		return ins;
 	}

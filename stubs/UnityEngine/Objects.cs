@@ -33,6 +33,12 @@ namespace UnityEngine
 			return ((GameObject)original).Clone (null);
 		}
 
+		// The first component of the type on an active object, or null.
+		public static Object FindObjectOfType (Type type)
+		{
+			return Engine.objects.Where (o => o.activeInHierarchy).SelectMany (o => o.components).FirstOrDefault (type.IsInstanceOfType);
+		}
+
 		public static void Destroy (Object o) { DestroyImmediate (o); }
 
 		public static void DestroyImmediate (Object o)
