@@ -345,7 +345,7 @@ public class gameController : MonoBehaviour {
 		playerSc.speed = currSpeed;
 
 		currRotation = Mathf.Lerp(currRotation, aimRotation, Time.deltaTime * 2f);
-		playerCar.transform.localRotation = Quaternion.Euler(currRotation, playerCar.transform.localRotation.y, playerSc.carRot);
+		playerCar.transform.localRotation = Quaternion.Euler(currRotation, playerCar.transform.localRotation.eulerAngles.y, playerSc.carRot);
 
 		if (ator != null) {
 			ator.speed = Mathf.Clamp(currSpeed / brakeSpeed, 1f, 3f) * settings.sm;
