@@ -33,7 +33,7 @@ public class enemySpin : MonoBehaviour
 
         shadowObj = t.Find("shadow_plane").gameObject;
 
-        t.localRotation = Quaternion.Euler(-90, temp * 180, t.localRotation.z);
+        t.localRotation = Quaternion.Euler(-90, temp * 180, t.localRotation.eulerAngles.z);
 
         direction = temp * 2 - 1;
 
@@ -81,7 +81,7 @@ public class enemySpin : MonoBehaviour
 
             direction = temp * 2 - 1;
 
-            t.localRotation = Quaternion.Euler(-90, temp * 180, t.localRotation.z);
+            t.localRotation = Quaternion.Euler(-90, temp * 180, t.localRotation.eulerAngles.z);
 
             if (direction == -1)
             {

@@ -76,6 +76,11 @@ namespace UnityEngine
 				float ex = (float)Math.Asin (Mathf.Clamp (2f * (q.w * q.x - q.y * q.z), -1f, 1f));
 				float ey = (float)Math.Atan2 (2f * (q.w * q.y + q.x * q.z), 1f - 2f * (q.x * q.x + q.y * q.y));
 				float ez = (float)Math.Atan2 (2f * (q.w * q.z + q.x * q.y), 1f - 2f * (q.x * q.x + q.z * q.z));
+				if (Math.Abs (2f * (q.w * q.x - q.y * q.z)) > 0.9999f) {
+					// Straight up or down, y and z turn about one axis: the engine gives it all to y.
+					ey = 2f * (float)Math.Atan2 (q.y, q.w);
+					ez = 0f;
+				}
 				return new Vector3 (Mathf.Repeat (ex * Mathf.Rad2Deg, 360f), Mathf.Repeat (ey * Mathf.Rad2Deg, 360f), Mathf.Repeat (ez * Mathf.Rad2Deg, 360f));
 			}
 		}
