@@ -73,10 +73,11 @@ namespace UnityEngine
 		{
 			get {
 				Quaternion q = Normalized (this);
-				float ex = (float)Math.Asin (Mathf.Clamp (2f * (q.w * q.x - q.y * q.z), -1f, 1f));
+				float sinX = Mathf.Clamp (2f * (q.w * q.x - q.y * q.z), -1f, 1f);
+				float ex = (float)Math.Asin (sinX);
 				float ey = (float)Math.Atan2 (2f * (q.w * q.y + q.x * q.z), 1f - 2f * (q.x * q.x + q.y * q.y));
 				float ez = (float)Math.Atan2 (2f * (q.w * q.z + q.x * q.y), 1f - 2f * (q.x * q.x + q.z * q.z));
-				if (Math.Abs (2f * (q.w * q.x - q.y * q.z)) > 0.9999f) {
+				if (Math.Abs (sinX) > 0.9999f) {
 					// Straight up or down, y and z turn about one axis: the engine gives it all to y.
 					ey = 2f * (float)Math.Atan2 (q.y, q.w);
 					ez = 0f;
