@@ -667,7 +667,7 @@ public class gameController : MonoBehaviour {
 
 		instance.StartCoroutine (instance.disableWonCoin ());
 
-		instance.updateCurrCoinLabels((int) instance.currCoins);
+		instance.updateCurrCoinLabels(instance.currCoins);
 	}
 
 	IEnumerator disableWonCoin() {
@@ -754,7 +754,7 @@ public class gameController : MonoBehaviour {
 			instance.highScore = instance.roundCount;
 		}
 
-		PlayGameServices.submitScore(ldrId, (long)instance.roundCount);
+		PlayGameServices.submitScore(ldrId, instance.roundCount);
 		
 		instance.hsLbl.text = instance.hsLblMenu.text = instance.hsLblDead.text = instance.highScore.ToString();
 		instance.explosionObject.transform.position = (instance.playerCar.transform.position + enemy.transform.position) / 2f ;
@@ -770,7 +770,7 @@ public class gameController : MonoBehaviour {
 		instance.StartCoroutine(Shake(instance.cam, 0.01f, 0.05f));
 
 		instance.StartCoroutine(instance.waitAndRestart());
-		UIController.setScore ((int) instance.roundCount);
+		UIController.setScore (instance.roundCount);
 
 		instance.analytics.LogScreen("Dead");
 		instance.analytics.LogEvent ("Status", "Dead", "Score", instance.roundCount);
@@ -796,10 +796,10 @@ public class gameController : MonoBehaviour {
 				instance.ratePopup.SetActive(true);
 				instance.showRatePopup();
 			}  else {
-			UIController.finishGame((int)currCoins);
+			UIController.finishGame(currCoins);
 		}
 		} else {
-			UIController.finishGame((int)currCoins);
+			UIController.finishGame(currCoins);
 		}
 	}
 
@@ -828,7 +828,7 @@ public class gameController : MonoBehaviour {
 			instance.StartCoroutine (instance.disableRatePopup ());
 
 			if (fromMenu == false) {
-				UIController.finishGame ((int)instance.currCoins);
+				UIController.finishGame (instance.currCoins);
 			}
 		}
 	}
