@@ -782,8 +782,8 @@ public class UIController : MonoBehaviour
 
 	/// <summary>
 	/// Moves the run's score into the coin total in steps. The step is score/10 above 20, 2 for 10
-	/// to 20, and 1 below 10. Example: score 45 uses a step of 4, giving 10 coins in flight, and
-	/// the remainder of 5 goes in the last coin.
+	/// to 20, and 1 below 10. Example: score 45 uses a step of 4, so eleven coins carry 4 each and
+	/// a last coin carries the remaining 1.
 	/// </summary>
 	IEnumerator flyCoins (int score) {
 		bool isDeadAdEnabled = deadAd.gameObject.activeInHierarchy;
