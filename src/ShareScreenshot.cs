@@ -35,10 +35,9 @@ public class ShareScreenshot : MonoBehaviour {
 	{
 		yield return new WaitForEndOfFrame();
 		camera.enabled = true;
-		Camera camOV = camera;
-		RenderTexture.active = camOV.targetTexture;
+		RenderTexture.active = camera.targetTexture;
 		
-		camOV.Render();
+		camera.Render();
 		
 		ss = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
 		ss.ReadPixels(new Rect(0f, 0f, resWidth, resHeight), 0, 0);

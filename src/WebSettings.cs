@@ -82,8 +82,7 @@ public class WebSettings : MonoBehaviour
         {
             try
             {
-                var json = www.text;
-                object result = Json.jsonDecode(json);
+                object result = Json.jsonDecode(www.text);
 
                 if (result is Hashtable)
                 {
