@@ -356,7 +356,7 @@ public class UIController : MonoBehaviour
 					closeShop();
 				} else if (menuState) {
 					if (Application.platform == RuntimePlatform.Android){
-						global::System.Diagnostics.Process.GetCurrentProcess().Kill();
+						Process.GetCurrentProcess().Kill();
 					}
 				} else if (deadScreen) {
 					openMainMenu();		
